@@ -1,0 +1,7 @@
+public class Quest {
+	public static int CurrentProgress;
+
+	public static void SetQuestProgress (int progress) {
+		CurrentProgress = progress;
+	}
+}
