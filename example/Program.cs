@@ -113,6 +113,10 @@ public static class Program
         player.StartSlam();
         Scenes.RunUntil(() => Tutorial.state == 7);
         Status(scene, "past the blocks");
+        for (int step = 1; step < 3; step++) {
+            Scenes.RunUntil(() => Quest.CurrentProgress == step);
+            Status(scene, "quest step");
+        }
         Scenes.RunUntil(() => Tutorial.state == 10);
         Status(scene, "quest done, TutorialState " + Tutorial.TutorialState + ", tutorial quest shown " + scene.ui.tutorialQuest.activeSelf + ", lastRewardDist " + LevelGenerator.lastRewardDist);
         Tutorial.OnTrigger(11);
