@@ -32,7 +32,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static Vector3 mousePosition { get; internal set; }
+        public static Vector3 mousePosition { get; }
 
         public static bool GetKeyDown(KeyCode key) {
             return Host.keysDown.Contains(key);
