@@ -74,6 +74,9 @@ public class PrefabTests
         holder.CreateGuid();
         gameObject.SetActive(true);
         Assert.Same(holder, Assert.Single(gameObject.GetComponents<Guid>()));
+
+        var empty = new GameObject("Crate", typeof(Guid), typeof(Guid));
+        Assert.Single(empty.GetComponents<Guid>());
     }
 
     [Fact]

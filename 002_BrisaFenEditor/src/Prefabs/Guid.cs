@@ -158,6 +158,8 @@ namespace BrisaFen.Editor.Prefabs
         }
 
         public bool Equals(Guid guid) {
+            if (guid == null) { return false; }
+
             if (this.Prefab != null && guid.Prefab != null) {
                 return this.Value == guid.Value && Prefab.PrefabGuid == guid.Prefab.PrefabGuid;
             }
@@ -166,7 +168,7 @@ namespace BrisaFen.Editor.Prefabs
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode() * Value.GetHashCode();
+            return Value == null ? 0 : Value.GetHashCode();
         }
 
         public void OverrideGuid(string value) {
@@ -219,7 +221,7 @@ namespace BrisaFen.Editor.Prefabs
                 }
 
                 for (int i = components.Length - 1; i > -1; i--) {
-                    if (components[i] != component) {
+                    if ((object)components[i] != (object)component) {
                         DestroyImmediate(components[i], true);
                     }
                 }
