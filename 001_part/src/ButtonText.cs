@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ButtonText : MonoBehaviour {
 
-	public UnityEngine.Transform subTransform;
+	public Transform subTransform;
 
 	public void OnPressUp() {
 		if (isDown) {
