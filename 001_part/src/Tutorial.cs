@@ -103,7 +103,7 @@ public class Tutorial : MonoBehaviour {
 			tutorialText.text = "Swipe then tap";
 		}
 
-		Vector2 canvasPos = (Vector2)UIManager.WorldToCanvasPos(worldTextPos);
+		Vector2 canvasPos = UIManager.WorldToCanvasPos(worldTextPos);
 		tapUI.GetComponent<CanvasGroup>().interactable = false;
 		tapUI.GetComponent<CanvasGroup>().blocksRaycasts = false;
 		if (setPos) { 
@@ -217,7 +217,7 @@ public class Tutorial : MonoBehaviour {
 			timer = Time.time + 0.4f;
 			state++;
 			if(currentEntity == null) { 
-				currentEntity = (GameObject) Instantiate(simpleKid);
+				currentEntity = Instantiate(simpleKid);
 				float xPos = Player.mainPlayer.targetX;
 				// Places the kid 1.7 units toward the centre from the player's target, e.g. -3
 				// becomes -1.3 and 3 becomes 1.3.
@@ -290,7 +290,7 @@ public class Tutorial : MonoBehaviour {
 			Time.timeScale = 0.0f;
 			ShowTapUI(0, true);
 			tutorialText.text = "Tap between blocks";
-			tapUI.anchoredPosition = (Vector2)UIManager.WorldToCanvasPos(new Vector3(63f, 0, Player.mainPlayer.transform.position.z));
+			tapUI.anchoredPosition = UIManager.WorldToCanvasPos(new Vector3(63f, 0, Player.mainPlayer.transform.position.z));
 			if (Player.mainPlayer.slamming) { 
 				lastFailDist = Player.mainPlayer.transform.position.x;
 				HideTapUI();
