@@ -248,7 +248,6 @@ namespace BrisaFen.Editor.Prefabs {
                 return string.Empty;
             }
 
-            var propertyOverride = componentOverride.GetPropertyAt(index);
             pathBuilder.Append("_overrideProperties.Array.data[" + index + "]");
 
             return pathBuilder.ToString();
@@ -468,8 +467,6 @@ namespace BrisaFen.Editor.Prefabs {
             // included, not only its direct children.
             var target = properties.Prefab.Transform;
             for (var i = 0; i < path.Length; i++) {
-                var guid = path[i];
-
                 // Only the final element is resolved against Guid components; the elements before
                 // it are resolved against nested prefabs.
                 if (i == path.Length - 1) {
